@@ -17,16 +17,15 @@ namespace GeneXus.Application {
    {
       public Dictionary<string, IGxDataStore> DataStores { get; } = new Dictionary<string, IGxDataStore>();
       public short Gx_err { get; set; }
-      public string Theme ;
 
       public IGxDataStore GetDataStore( string name )
       {
          return DataStores[name];
       }
 
+      // A theme styles rendered pages; a procedure renders none, so nothing keeps it.
       public void SetDefaultTheme( string theme )
       {
-         Theme = theme;
       }
 
       // Takes the caller's data store settings, each with a connection of its own.

@@ -10,7 +10,7 @@ namespace Tests {
    // One class, so the tests run one after another on the one database of datastores.cfg.
    public class graf01_tests
    {
-      class standalone : aprc_retornar_graf01
+      class standalone_procedure : aprc_retornar_graf01
       {
          public IGxContext own => context;
       }
@@ -71,7 +71,7 @@ namespace Tests {
       public void standalone_run_returns_the_slices_and_closes_its_connections( )
       {
          two_slices();
-         standalone procedure = new standalone();
+         standalone_procedure procedure = new standalone_procedure();
          string html;
          procedure.execute( out html );
          Assert.Contains( "data: [" + Norte + Sur + "]", html );
