@@ -61,7 +61,7 @@ namespace GeneXus.Programs {
          objaprc_retornar_graf01.initialize();
          // The new instance does the work on a pool thread. The value returned here is this
          // instance's AV10html, not the queued object's result.
-         System.Threading.ThreadPool.QueueUserWorkItem( PropagateCulture(new System.Threading.WaitCallback( executePrivateCatch )), (Object)(objaprc_retornar_graf01));
+         System.Threading.ThreadPool.QueueUserWorkItem( PropagateCulture(new System.Threading.WaitCallback( executePrivateCatch )), objaprc_retornar_graf01);
          aP0_html=this.AV10html;
       }
 
