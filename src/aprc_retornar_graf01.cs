@@ -97,7 +97,7 @@ namespace GeneXus.Programs {
             n86MesOrd = P005J2_n86MesOrd[0];
             AV14MesId = A83MesId;
             /* Exiting from a For First loop. */
-            if (true) break;
+            break;
          }
          // The cursor is closed right after the first row because only the latest month id is
          // needed.
